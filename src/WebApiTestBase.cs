@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using MileZo.ComponentModels;
 using MileZo.Json;
 using MileZo.TestingFramework.Logging;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Xunit.Abstractions;
 

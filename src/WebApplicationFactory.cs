@@ -10,6 +10,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.ApplicationParts;
 using Microsoft.AspNetCore.Mvc.Razor.RuntimeCompilation;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.FileProviders;
@@ -33,6 +34,16 @@ public class WebApplicationFactory<TEntryPoint> : Microsoft.AspNetCore.Mvc.Testi
     /// 引导日志器。
     /// </summary>
     public ILogger BootstrapLogger { get; set; }
+
+    /// <summary>
+    /// 测试类的配置服务事件，由测试类的构造函数传入。
+    /// </summary>
+    internal Action<IServiceConfigureContext> ConfigureServicesHandler { get; set; }
+
+    /// <summary>
+    /// 测试类的测试服务配置，在应用程序的服务之后执行。
+    /// </summary>
+    internal Action<IServiceCollection> ConfigureTestServicesHandler { get; set; }
 
     /// <summary>
     /// WebApplicationFactory构造函数。
@@ -114,6 +125,12 @@ public class WebApplicationFactory<TEntryPoint> : Microsoft.AspNetCore.Mvc.Testi
             FindTypeAndDoAction<ViewComponent>(
                 assembly => options.FileProviders.Add(new EmbeddedFileProvider(assembly)));
         });
+        ConfigureServicesHandler?.Invoke(new ServiceConfigureContext
+        {
+            Services = services,
+            Configuration = context2.Configuration,
+            HostEnvironment = context2.HostingEnvironment
+        });
     }
 
     protected override void ConfigureWebHost(IWebHostBuilder builder)
@@ -143,6 +160,7 @@ public class WebApplicationFactory<TEntryPoint> : Microsoft.AspNetCore.Mvc.Testi
             // with a blocking call.
             SolroVanApplication.ConfigureWebApplication<AppBuildOptions>(applicationBuilder).GetAwaiter().GetResult();
         });
+        builder.ConfigureTestServices(services => ConfigureTestServicesHandler?.Invoke(services));
         base.ConfigureWebHost(builder);
     }
 }

@@ -60,6 +60,13 @@ public class WebTestBase<TEntryPoint, TWebApplicationFactory> : IClassFixture<TW
         JsonNetSerializerSettings.Instance = JsonNetSerializerSettings.SnakeCaseUnderscore;
         Factory = factory;
         TestOutputHelper = testOutputHelper;
+        // 事件在主机构建时才读取，子类构造函数中添加的处理程序也会执行。
+        factory.ConfigureServicesHandler = context => OnConfigureServices?.Invoke(context);
+        factory.ConfigureTestServicesHandler = services =>
+        {
+            OnConfigureTestServices?.Invoke(services);
+            ConfigureServcie(services);
+        };
     }
 
     /// <summary>

@@ -111,8 +111,8 @@ public abstract class WebApiTestBase<TEntryPoint, TWebApplicationFactory>
 
         // The base overload has already thrown on 404 and on any other non-success status. Only
         // successful response bodies reach this point.
-        var result = await (await HttpRequestInternal(url, httpMethod, content, httpClientDecorator)).Content
-            .ReadAsStringAsync();
+        using var response = await HttpRequestInternal(url, httpMethod, content, httpClientDecorator);
+        var result = await response.Content.ReadAsStringAsync();
         // Parses the body and re-serializes it only to pretty-print it. A body that is not valid
         // JSON throws here, before the envelope is read.
         var resultDisplay = JsonConvert.SerializeObject(JsonConvert.DeserializeObject(result), Formatting.Indented);

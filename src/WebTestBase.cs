@@ -149,12 +149,22 @@ public class WebTestBase<TEntryPoint, TWebApplicationFactory> : IClassFixture<TW
         // include.
         if (result.StatusCode == HttpStatusCode.NotFound)
         {
+            result.Dispose();
             throw new HttpRequestException($"Url:{url} Not Found");
         }
 
         // Any other non-2xx status throws HttpRequestException, so callers only ever receive
-        // successful responses.
-        result.EnsureSuccessStatusCode();
+        // successful responses. The failed response is disposed before the exception leaves.
+        try
+        {
+            result.EnsureSuccessStatusCode();
+        }
+        catch
+        {
+            result.Dispose();
+            throw;
+        }
+
         return result;
     }
 

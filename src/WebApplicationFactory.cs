@@ -96,23 +96,23 @@ public class WebApplicationFactory<TEntryPoint> : Microsoft.AspNetCore.Mvc.Testi
     /// Distinct keeps each assembly once per type. The same assembly can still be passed again by a
     /// later call for a different type.
     /// </summary>
-    private void FindTypeAndDoAction<TType>(Action<Assembly> actions)
+    private void FindTypeAndDoAction<TType>(Action<Assembly> action)
     {
         foreach (var assembly in Singleton<ITypeFinder>.Instance.FindClassesOfType<TType>(true)
-                     .Select(controllerType => controllerType.GetTypeInfo().Assembly)
+                     .Select(type => type.GetTypeInfo().Assembly)
                      .Distinct().ToList())
         {
-            actions.Invoke(assembly);
+            action.Invoke(assembly);
         }
     }
 
     /// <summary>
     /// 注入服务
     /// </summary>
-    /// <param name="context1">应用程序构建上下文。</param>
-    /// <param name="context2">主机构建器上下文。</param>
+    /// <param name="buildContext">应用程序构建上下文。</param>
+    /// <param name="hostBuilderContext">主机构建器上下文。</param>
     protected virtual void ConfigureService(IServiceCollection services,
-        AppBuildContext context1, HostBuilderContext context2)
+        AppBuildContext buildContext, HostBuilderContext hostBuilderContext)
     {
         services.AddXunitLogging();
         // Embedded file providers let Razor runtime compilation find views embedded as resources
@@ -128,8 +128,8 @@ public class WebApplicationFactory<TEntryPoint> : Microsoft.AspNetCore.Mvc.Testi
         ConfigureServicesHandler?.Invoke(new ServiceConfigureContext
         {
             Services = services,
-            Configuration = context2.Configuration,
-            HostEnvironment = context2.HostingEnvironment
+            Configuration = hostBuilderContext.Configuration,
+            HostEnvironment = hostBuilderContext.HostingEnvironment
         });
     }
 
